@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Mouse-look camera that also raycasts for parts to interact with; only runs its gameplay logic
-/// while the UI is in the Gameplay state.
+/// while the UI is in the driving state (State.None).
 /// </summary>
 public class CameraController : MonoBehaviour
 {
@@ -77,7 +77,7 @@ public class CameraController : MonoBehaviour
     void LateUpdate()
     {
         // lock the cursor again on click
-        if (GameUIManager.Instance.CurrentState == GameUIManager.State.Gameplay &&
+        if (GameUIManager.Instance.CurrentState == GameUIManager.State.None &&
             Cursor.visible && !_cursorChangedThisFrame && Input.GetMouseButtonDown(0))
         {
             ToggleCursor(false);
@@ -89,7 +89,7 @@ public class CameraController : MonoBehaviour
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
         }
 
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.Gameplay)
+        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
         {
             return;
         }

@@ -9,7 +9,7 @@ public class DustStorm : MonoBehaviour
 
     private void Update()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.Gameplay)
+        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
         {
             return;
         }

@@ -98,7 +98,7 @@ public class Player : MonoBehaviour
 
     public void Update()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.Gameplay)
+        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
         {
             head.rotation = Quaternion.Euler(_newLook);
             body.velocity = Vector3.zero;
@@ -169,7 +169,7 @@ public class Player : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.Gameplay)
+        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
         {
             return;
         }

@@ -95,7 +95,7 @@ public class TruckStop : MonoBehaviour
     /// </summary>
     public void OpenTruckStopPanel()
     {
-        if (GameUIManager.Instance.CurrentState == GameUIManager.State.Gameplay)
+        if (GameUIManager.Instance.CurrentState == GameUIManager.State.None)
         {
             GameUIManager.Instance.ChangeState(GameUIManager.State.TruckStop);
         }

@@ -299,7 +299,7 @@ namespace Zink
             Controller.Stop(true);
         }
 
-        public virtual void UnPause(float playbackPosition)
+        public virtual void UnPause(float playbackPosition = 0)
         {
             // Moves the voice to the active set before playing; negative positions are clamped to
             // 0.

@@ -80,7 +80,7 @@ namespace Zink
         /// Returns -1 for no clips and always 0 for one clip; otherwise picks by ClipMode and
         /// records the pick in LastPlayed.
         /// </summary>
-        public static int GetNextIndex(ZAudio input)
+        public static int GetNextIndex(this ZAudio input)
         {
             int itemNum = input.Items.Count;
             if (itemNum == 1)
