@@ -212,7 +212,12 @@ namespace UnityEngine
 					t.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * Mathf.Rad2Deg * dt, rb.angularVelocity) * t.rotation;
 				rb.velocity *= Mathf.Clamp01(1 - rb.drag * dt);
 				var p = t.position + rb.velocity * dt;
-				if (Ground(p) is float h && p.y < h) { p.y = h; if (rb.velocity.y < 0) rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z); }
+				// A body on the ground follows it down small drops instead of leaving it each step.
+				if (Ground(p) is float h && (p.y < h || (onGround && rb.velocity.y <= 0 && p.y < h + 0.3f)))
+				{
+					p.y = h;
+					if (rb.velocity.y < 0) rb.velocity = new Vector3(rb.velocity.x, 0, rb.velocity.z);
+				}
 				t.position = p;
 			}
 			Triggers();

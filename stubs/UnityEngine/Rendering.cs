@@ -41,7 +41,12 @@ namespace UnityEngine
 		public void SetTexture(string name, Texture value) => Values[name] = value;
 	}
 
-	public class CanvasGroup : Component { public float alpha = 1; }
+	public class CanvasGroup : Component
+	{
+		float _alpha = 1;
+		/// <summary>Kept within 0..1.</summary>
+		public float alpha { get => _alpha; set => _alpha = Mathf.Clamp01(value); }
+	}
 }
 
 namespace UnityEngine.UI
