@@ -58,7 +58,7 @@ public static class Show
 			{
 				var kids = Enumerable.Range(0, terrain.transform.childCount).Select(i => terrain.transform.GetChild(i)).ToArray();
 				var stops = kids.Where(k => k.GetComponent<TruckStop>() != null).Select(k => V(k.position));
-				o.WriteLine($"  chunk z {terrain.transform.position.z:F0}: back {terrain.bottomNeighbor?.transform.position.z.ToString() ?? "-"}, ahead {terrain.topNeighbor?.transform.position.z.ToString() ?? "-"}, "
+				o.WriteLine($"  chunk z {terrain.transform.position.z:F0}: back {(terrain.bottomNeighbor != null ? terrain.bottomNeighbor.transform.position.z.ToString() : "-")}, ahead {(terrain.topNeighbor != null ? terrain.topNeighbor.transform.position.z.ToString() : "-")}, "
 					+ $"gas stops {string.Join(" ", stops)}, landmarks {kids.Count(k => k.GetComponentsInChildren<FlatSpot>().Length > 0)}, rocks {kids.Count(k => k.name.StartsWith("Rock"))}, heights {(terrain.terrainData.GetHeights(0, 0, 1, 1)[0, 0] > 0 ? "set" : "flat")}");
 			}
 		var storm = Object.FindObjectOfType<DustStorm>();

@@ -35,6 +35,14 @@ public class World
 		return Output.ToString();
 	}
 
+	/// <summary>Reads a private field, as the inspector shows it.</summary>
+	public static T Field<T>(object target, string name)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+			if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) return (T)f.GetValue(target);
+		return default;
+	}
+
 	public GameUIManager UI => GameUIManager.Instance;
 	public PlayerCar Car => Object.FindObjectOfType<PlayerCar>();
 }
