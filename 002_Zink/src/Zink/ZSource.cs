@@ -412,6 +412,8 @@ namespace Zink
 
             is2D = false;
             HasTail = false;
+            // Back to Body, so a sound played next on this voice still reaches its tail.
+            State = LeadBodyTailState.Body;
             Paused = false;
             // Reparents under the manager so the voice is not destroyed with an object it was
             // attached to.

@@ -278,6 +278,7 @@ namespace Zink
 					if(InternalSource.Paused && _pauseTimeFromTimeScale >= 0)
 					{
 						InternalSource.UnPause( _pauseTimeFromTimeScale );
+						_pauseTimeFromTimeScale = -1f;
 					}
 				}
 				else if(!InternalSource.Paused)
