@@ -76,7 +76,7 @@ public static class Show
 
 		o.WriteLine("-- voices");
 		foreach (var c in Object.FindObjectsOfType<ZSourceController>().Where(c => c.Source.isPlaying))
-			o.WriteLine($"  {c.Source.clip?.name}: volume {c.Source.volume:F2}, pitch {c.Source.pitch:F2}, parent {c.transform.parent?.name}, time {c.Source.time:F2}");
+			o.WriteLine($"  {(Get(c.InternalSource, "AudioObject") as Object)?.name}: clip {c.Source.clip?.name}, volume {c.Source.volume:F2}, pitch {c.Source.pitch:F2}, parent {c.transform.parent?.name}, time {c.Source.time:F2}");
 
 		o.WriteLine("-- look");
 		var sheet = host.Context.command.LastSheet;
