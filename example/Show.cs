@@ -59,7 +59,7 @@ public static class Show
 				var kids = Enumerable.Range(0, terrain.transform.childCount).Select(i => terrain.transform.GetChild(i)).ToArray();
 				var stops = kids.Where(k => k.GetComponent<TruckStop>() != null).Select(k => V(k.position));
 				o.WriteLine($"  chunk z {terrain.transform.position.z:F0}: back {(terrain.bottomNeighbor != null ? terrain.bottomNeighbor.transform.position.z.ToString() : "-")}, ahead {(terrain.topNeighbor != null ? terrain.topNeighbor.transform.position.z.ToString() : "-")}, "
-					+ $"gas stops {string.Join(" ", stops)}, landmarks {kids.Count(k => k.GetComponentsInChildren<FlatSpot>().Length > 0)}, rocks {kids.Count(k => k.name.StartsWith("Rock"))}, heights {(terrain.terrainData.GetHeights(0, 0, 1, 1)[0, 0] > 0 ? "set" : "flat")}");
+					+ $"gas stops {string.Join(" ", stops)}, landmarks {kids.Count(k => k.GetComponentsInChildren<FlatSpot>().Length > 0)}, rocks {kids.Count(k => k.name.StartsWith("Rock"))}, heights {(terrain.terrainData.GetHeights(0, 0, 1, 1)[0, 0] > 0 ? "set" : "flat")}, splat map {(terrain.terrainData.GetAlphamaps(0, 0, 1, 1) != null ? "set" : "none")}");
 			}
 		var storm = Object.FindObjectOfType<DustStorm>();
 		if (storm != null) o.WriteLine($"  storm z {storm.transform.position.z:F1}");

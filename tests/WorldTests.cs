@@ -140,12 +140,15 @@ public class DesertTests
 
 		var stops = chunk.GetComponentsInChildren<TruckStop>();
 		Assert.Equal(new[] { 100f, 300f, 500f, 700f, 900f }, stops.Select(s => s.transform.position.z));
+		int last = data.heightmapResolution - 1;
 		foreach (var stop in stops)
 		{
 			var p = stop.transform.position;
 			Assert.Equal(500f, p.x);
-			Assert.InRange(chunk.SampleHeight(p) - (p.y - 0.05f), -0.2f, 0.2f);
-			Assert.InRange(chunk.SampleHeight(p + new Vector3(8, 0, 8)) - chunk.SampleHeight(p), -0.2f, 0.2f);
+			int x = (int)(p.x / data.size.x * last), z = (int)(p.z / data.size.z * last);
+			float ground = (p.y - 0.05f) / data.size.y;
+			Assert.InRange(heights[z, x] - ground, -0.002f, 0.002f);
+			Assert.InRange(heights[z + 1, x + 1] - ground, -0.002f, 0.002f);
 		}
 		var children = Enumerable.Range(0, chunk.transform.childCount).Select(chunk.transform.GetChild).ToArray();
 		Assert.Equal(5, children.Count(c => c.GetComponentsInChildren<FlatSpot>().Length > 0));

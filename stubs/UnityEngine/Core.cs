@@ -209,7 +209,6 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by the game's messages, logged as the engine would and kept here.</summary>
 		public static readonly List<Exception> Errors = new List<Exception>();
 		public static bool QuitRequested { get; internal set; }
-		public static IEnumerable<GameObject> AllObjects => _objects.ToArray();
 
 		internal static void Register(GameObject go)
 		{

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse }
 	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
 	public class Rigidbody : Component
@@ -19,13 +19,7 @@ namespace UnityEngine
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-				case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
+			velocity += mode == ForceMode.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
 		}
 
 		public void AddExplosionForce(float force, Vector3 explosionPosition, float radius)
@@ -280,8 +274,6 @@ namespace UnityEngine
 			leftNeighbor = left; topNeighbor = top; rightNeighbor = right; bottomNeighbor = bottom;
 		}
 
-		public float SampleHeight(Vector3 worldPosition) =>
-			(GetComponent<TerrainCollider>()?.HeightAt(worldPosition.x, worldPosition.z) ?? transform.position.y) - transform.position.y;
 	}
 
 	public class ParticleSystem : Component

@@ -52,7 +52,7 @@ namespace UnityEngine
 		public static float GetAxisRaw(string name) => GetAxis(name);
 	}
 
-	public enum CursorLockMode { None, Locked, Confined }
+	public enum CursorLockMode { None, Locked }
 
 	public static class Cursor
 	{
