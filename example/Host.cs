@@ -60,10 +60,10 @@ public class Host
 		switch (words[0])
 		{
 			case "hold":
-				int frames = args.Length > 0 && int.TryParse(args[args.Length - 1], out var n) ? n : 1;
-				var inputs = int.TryParse(args.LastOrDefault(), out _) ? args.Take(args.Length - 1).ToArray() : args;
+				bool counted = int.TryParse(args.LastOrDefault(), out var frames);
+				var inputs = counted ? args.Take(args.Length - 1).ToArray() : args;
 				foreach (var input in inputs) Press(input, true);
-				Frames(frames);
+				Frames(counted ? frames : 1);
 				foreach (var input in inputs) Press(input, false);
 				break;
 			case "wait": Frames(args.Length > 0 ? int.Parse(args[0]) : 1); break;

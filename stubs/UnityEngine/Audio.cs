@@ -47,7 +47,7 @@ namespace UnityEngine
 		/// <summary>The audio step: time runs by pitch once the delay is over, and the clip's end stops it unless it loops.</summary>
 		internal static void Simulate(float dt)
 		{
-			foreach (var s in StandIn._objects.Where(g => g.activeInHierarchy).SelectMany(g => g._components).OfType<AudioSource>().ToArray())
+			foreach (var s in FindObjectsOfType<AudioSource>())
 			{
 				if (!s.isPlaying || !s.enabled || s.clip == null) continue;
 				if (s._delay > 0) { s._delay -= dt; continue; }

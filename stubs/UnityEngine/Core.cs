@@ -39,7 +39,7 @@ namespace UnityEngine
 		}
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object =>
-			StandIn._objects.Where(g => g.activeInHierarchy).SelectMany(g => g._components).OfType<T>().ToArray();
+			StandIn._objects.Where(g => g.activeInHierarchy).SelectMany(g => g._components).OfType<T>().Where(c => !c._destroyed).ToArray();
 	}
 
 	public sealed class GameObject : Object

@@ -119,7 +119,7 @@ namespace UnityEngine
 
 		internal static void Reset() => _touching.Clear();
 
-		static IEnumerable<T> All<T>() where T : Component => StandIn._objects.Where(g => g.activeInHierarchy).SelectMany(g => g._components).OfType<T>().Where(c => !c._destroyed);
+		static IEnumerable<T> All<T>() where T : Component => Object.FindObjectsOfType<T>();
 
 		static float? Ground(Vector3 p)
 		{
