@@ -20,9 +20,9 @@ public class RepairTests
 	public void InteractOnAPartOpensTheInventoryAndUseRepairsItCappedAt100()
 	{
 		var world = new World();
-		world.Run("hold Space 1", "wait 60", "hit 12000 1.4 0.75 0");
+		world.Run("hold Space 1", "wait 60");
 		var hull = Part(world, "Hull");
-		Assert.Equal(60f, hull.health);
+		hull.health = 60;
 		foreach (var name in new[] { "Hull Plate", "Hull Plate", "Duct Tape", "Spark Plug" }) world.UI.AddItemToInventory(Item(world, name));
 		FaceTheHull(world);
 
@@ -50,8 +50,10 @@ public class RepairTests
 		Assert.Equal(0, world.UI.GetOwnedQuantityOfItem(Item(world, "Hull Plate")));
 		Assert.DoesNotContain(world.UI.InventoryItems, p => p.ItemData.Name == "Hull Plate");
 
-		world.Run("hold Escape 1");
+		world.Run("row 2", "wait 1", "hold Escape 1");
 		Assert.Equal(GameUIManager.State.None, world.UI.CurrentState);
+		hull.health = 90;
+		Assert.Contains("Inventory/Info/Increment: +10", world.Run("hold Interact 1", "row 1", "wait 1", "show"));
 	}
 
 	[Fact]

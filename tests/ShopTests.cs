@@ -28,6 +28,9 @@ public class ShopTests
 		Assert.Equal(50 + stopMoney, world.UI.Money);
 		Assert.Equal(0, stop.Money);
 		Assert.False(world.Car.EngineOn);
+		Assert.All(world.Car.axleInfos, axle => Assert.Equal((0f, 0f), (axle.leftWheel.motorTorque, axle.rightWheel.motorTorque)));
+		world.Run("wait 100");
+		Assert.Equal(0f, world.Car.GetVelocity().magnitude, 1);
 
 		var screen = world.Run("show");
 		foreach (var pair in stop.AvailableItems)
@@ -67,6 +70,7 @@ public class ShopTests
 		world.Run("wait 3");
 		Assert.Equal(GameUIManager.State.TruckStop, world.UI.CurrentState);
 		Assert.Equal(0, world.UI.Money);
+		Assert.Contains("Info/ItemName: " + first.ItemData.Name, world.Run("row 1", "wait 1", "show"));
 	}
 
 	[Fact]

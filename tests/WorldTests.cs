@@ -187,6 +187,11 @@ public class StormTests
 		storm.position = new Vector3(500, 0, 2099);
 		var screen = world.Run("wait 20", "show");
 		Assert.Contains("GameOver/Reason: The Storm Took You", screen);
+		Assert.InRange(World.Field<CanvasGroup>(world.UI, "_gameOverPanel").alpha, 0.1f, 0.2f);
+		world.Run("wait 230");
+		Assert.False(storm == null);
+		world.Run("wait 10");
+		Assert.True(storm == null);
 	}
 }
 
@@ -228,6 +233,25 @@ public class OnFootTests
 	}
 
 	[Fact]
+	public void TheBackDoorTakesThePlayerBackIntoTheCar()
+	{
+		var world = OnFoot();
+		world.Run("hold MouseX=-1.34 1", "hold Vertical_FPS=1 1", "wait 80");
+		Assert.Equal("Back Door", Object.FindObjectOfType<Player>().HighlightedItem.Name);
+		var screen = world.Run("hold Interact 1", "wait 5", "show");
+		Assert.True(world.Car.EngineOn);
+		Assert.DoesNotContain("on foot", screen);
+		Assert.Contains("RepairStat(Clone)/Name: Hull", screen);
+		float z = world.Car.transform.position.z;
+		world.Run("hold Vertical=1 50");
+		Assert.True(world.Car.transform.position.z - z > 2f);
+
+		world.Run("hold MouseX=-2 12", "wait 10", "hold Interact 1", "wait 5");
+		Assert.NotNull(Object.FindObjectOfType<Player>());
+		Assert.False(world.Car.EngineOn);
+	}
+
+	[Fact]
 	public void HeatBuildsOutsideASafeZoneAndResetsInside()
 	{
 		var world = OnFoot();
@@ -251,6 +275,7 @@ public class OnFootTests
 		var screen = world.Run("wait 1700", "show");
 		Assert.False(player.inSafeZone);
 		Assert.Contains("GameOver/Reason: You died of exposure", screen);
+		Assert.InRange(World.Field<CanvasGroup>(world.UI, "_gameOverPanel").alpha, 0.9f, 1f);
 	}
 }
 

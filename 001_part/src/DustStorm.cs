@@ -6,6 +6,7 @@ public class DustStorm : MonoBehaviour
     private float _stormSpeed = 10f;
     [SerializeField]
     private int _speedBoostDistance = 800;
+    private bool _gameOver;
 
     private void Update()
     {
@@ -29,8 +30,9 @@ public class DustStorm : MonoBehaviour
         transform.position += Vector3.forward * finalSpeed * Time.deltaTime;
 
         // caught by the storm
-        if (playerStormZ < 0)
+        if (playerStormZ < 0 && !_gameOver)
         {
+            _gameOver = true;
             Player.KillPlayer("The Storm Took You");
         }
     }

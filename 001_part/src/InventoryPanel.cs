@@ -34,6 +34,7 @@ public class InventoryPanel : MenuPanel
 	{
 		base.OnPanelEnable();
 
+		_lastHover = null;
 		UpdateInfoPanel(null);
 
 		// InteractedRepairTarget must be set before showing this panel; OpenRepairMenu does this.

@@ -27,6 +27,7 @@ public class Player : MonoBehaviour
 
     public bool inSafeZone;
     private float heatDeathTimer;
+    private bool _gameOver;
     public ZObject breathingSound;
     private ZHandle breathingHandle;
 
@@ -124,10 +125,9 @@ public class Player : MonoBehaviour
                 breathingHandle.Volume = (heatDeathTimer - 10f) / (HeatDeathMaxTime - 10f);
             }
 
-            if (heatDeathTimer > HeatDeathMaxTime)
+            if (heatDeathTimer > HeatDeathMaxTime && !_gameOver)
             {
-                // Runs every frame once the limit is passed; nothing here prevents repeat calls
-                // before the reload.
+                _gameOver = true;
                 KillPlayer("You died of exposure");
             }
         }

@@ -321,6 +321,8 @@ public class PlayerCar : MonoBehaviour
             {
                 axleInfo.leftWheel.brakeTorque = 0.2f;
                 axleInfo.rightWheel.brakeTorque = 0.2f;
+                axleInfo.leftWheel.motorTorque = 0;
+                axleInfo.rightWheel.motorTorque = 0;
             }
             
             // An engine off state opens the back door and disables the roll cage so the player can

@@ -39,6 +39,7 @@ public class TruckStopPanel : MenuPanel
 	protected override void OnPanelEnable()
 	{
 		base.OnPanelEnable();
+		_lastHover = null;
 		UpdateInfoPanel(null);
 
 		// The engine stays off while browsing and is switched back on only in ClosePanel.
