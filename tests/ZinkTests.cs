@@ -122,12 +122,27 @@ public class ZinkTests
 	public void ClipModesPickBySequenceWeightAndNeverTheLastPlayed()
 	{
 		Setup(8, 64);
-		var sequence = Sound(1, 3);
-		sequence.ClipMode = ZClipMode.Sequence;
-		sequence.DontRepeatLast = 1;
-		var played = Enumerable.Range(0, 6).Select(_ => Source(sequence.Play2D()).clip).ToArray();
-		Assert.Equal(3, played.Take(3).Distinct().Count());
-		Assert.Equal(played.Take(3), played.Skip(3));
+		AudioClip[] Plays(ZAudio sound, int count) =>
+			Enumerable.Range(0, count).Select(_ => { var h = sound.Play2D(); var clip = Source(h).clip; h.Stop(); return clip; }).ToArray();
+		foreach (int dontRepeat in new[] { 0, 1 })
+		{
+			var sequence = Sound(1, 3);
+			sequence.ClipMode = ZClipMode.Sequence;
+			sequence.DontRepeatLast = dontRepeat;
+			Assert.Equal(new[] { sequence.Items[1], sequence.Items[2], sequence.Items[0], sequence.Items[1] }, Plays(sequence, 4));
+		}
+		var lead = Sound(0.1f, 3);
+		var body = Sound(5, 3);
+		foreach (var part in new[] { lead, body }) { part.ClipMode = ZClipMode.Sequence; part.DontRepeatLast = 1; }
+		body.LeadTailSettings.LeadInObject = lead;
+		var voice = Source(body.Play2D());
+		Assert.Same(lead.Items[1], voice.clip);
+		Frames(10);
+		Assert.Same(body.Items[1], voice.clip);
+		var two = Sound(1, 2);
+		two.DontRepeatLast = 1;
+		var played = Plays(two, 6);
+		Assert.All(played.Zip(played.Skip(1)), pair => Assert.NotSame(pair.First, pair.Second));
 
 		var weighted = Sound(1, 3);
 		weighted.ClipMode = ZClipMode.Weighted;
@@ -136,7 +151,7 @@ public class ZinkTests
 
 		var random = Sound(1, 3);
 		random.DontRepeatLast = 2;
-		played = Enumerable.Range(0, 30).Select(_ => { var h = random.Play2D(); var clip = Source(h).clip; h.Stop(); return clip; }).ToArray();
+		played = Plays(random, 30);
 		Assert.Equal(3, played.Distinct().Count());
 		Assert.All(played.Zip(played.Skip(1)), pair => Assert.NotSame(pair.First, pair.Second));
 	}
@@ -144,12 +159,25 @@ public class ZinkTests
 	[Fact]
 	public void ANullSoundOrOneWithoutClipsPlaysNothing()
 	{
-		Setup();
+		var config = Setup();
 		int free = Pool("_sAvailable").Count;
 		ZObject none = null;
 		Assert.Null(none.Play2D());
 		Assert.Null(none.Play(new GameObject("Parent").transform));
-		Assert.Null(ScriptableObject.CreateInstance<ZAudio>().Play2D());
+		var empty = ScriptableObject.CreateInstance<ZAudio>();
+		Assert.Null(empty.Play2D());
+		empty.Items.Add(null);
+		Assert.Null(empty.Play2D());
+
+		config.DebugMode = true;
+		var log = new System.IO.StringWriter();
+		var error = System.Console.Error;
+		System.Console.SetError(log);
+		var nan = Sound();
+		nan.AudioSettings.Pitch = new RangedFloat { minValue = float.NaN, maxValue = float.NaN };
+		try { Assert.Null(nan.Play2D()); }
+		finally { System.Console.SetError(error); }
+		Assert.Contains("NaN detected at: Pitch", log.ToString());
 		Assert.Equal(free, Pool("_sAvailable").Count);
 		Assert.Empty(StandIn.Errors);
 	}
@@ -159,7 +187,6 @@ public class ZinkTests
 	{
 		Setup();
 		var sound = Sound(10);
-		sound.TimeAffected = false;
 		var handle = sound.Play2D();
 		var source = Source(handle);
 		handle.Volume = 0.5f;
@@ -172,6 +199,7 @@ public class ZinkTests
 		Assert.Same(parent, source.transform.parent);
 
 		Frames(25);
+		Assert.Equal(1.5f, source.pitch, 3);
 		float time = source.time;
 		handle.Pause();
 		Assert.True(handle.IsPaused);
@@ -342,9 +370,55 @@ public class ZinkTests
 		Assert.Equal((0.5f, 0.5f), (source.volume, layer.volume));
 		handle.Pitch = 1.25f;
 		Assert.Equal(1.25f, layer.pitch);
-		handle.Stop("drums");
-		Assert.False(layer.isPlaying);
-		Assert.True(source.isPlaying);
+
+		var bass = Sound<ZMusic>(30);
+		var pads = Sound<ZMusic>(30);
+		handle.AddLayer(bass, "bass");
+		handle.AddLayer(pads, "pads");
+		var bassLayer = Playing(bass.Items[0]);
+		var padsLayer = Playing(pads.Items[0]);
+		handle.Stop("pads");
+		Assert.False(padsLayer.isPlaying);
+		Assert.True(source.isPlaying && layer.isPlaying && bassLayer.isPlaying);
+		handle.Volume = 0.3f;
+		Assert.Equal((0.3f, 0.3f, 0.3f), (source.volume, layer.volume, bassLayer.volume));
+		handle.Stop();
+		Assert.False(source.isPlaying || layer.isPlaying || bassLayer.isPlaying);
+	}
+
+	[Fact]
+	public void AVoiceBackInItsPoolForgetsItsHandleAndPausesWithoutOne()
+	{
+		Setup(1, 4);
+		var parent = new GameObject("Parent").transform;
+		Sound(0.1f).PlayUnSafe(parent);
+		var a = Sound(0.3f).Play2D();
+		var aVoice = Source(a);
+		Frames(25);
+		var b = Sound(5).Play2D();
+		Assert.Same(a, b);
+		var bVoice = Source(b);
+		bool stopped = false;
+		b.OnStop += () => stopped = true;
+		var c = Sound(0.1f);
+		c.PlayUnSafe(parent);
+		Assert.Same(aVoice, Playing(c.Items[0]));
+		Frames(10);
+		Assert.False(stopped);
+		b.Stop();
+		Assert.True(stopped);
+		Assert.False(bVoice.isPlaying);
+
+		var loose = Sound(5);
+		loose.PlayUnSafe(parent);
+		var looseVoice = Playing(loose.Items[0]);
+		Time.timeScale = 0;
+		Frames(2);
+		Assert.False(looseVoice.isPlaying);
+		Time.timeScale = 1;
+		Frames(1);
+		Assert.True(looseVoice.isPlaying);
+		Assert.Empty(StandIn.Errors);
 	}
 
 	[Fact]

@@ -88,7 +88,8 @@ public class ZMusicHandle : ZHandle
         if (HasInstance && layers.ContainsKey(layerName))
         {
             // Stopping "base" removes the layer from the dictionaries but leaves _source pointing
-            // at it.
+            // at it. The layer is let go of the handle first, so its Reset leaves the handle alone.
+            layers[layerName].handle = null;
             layers[layerName].Stop();
             layers.Remove(layerName);
             layersPausePos.Remove(layerName);

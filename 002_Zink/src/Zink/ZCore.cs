@@ -76,15 +76,13 @@ namespace Zink
         /// </summary>
         private static bool SafetyChecks(ZAudio input)
         {
-            // A negative index means there is no clip to play.
-            int next = input.GetNextIndex();
-
-            if (next < 0)
+            // Checked without picking, so the play itself makes the one pick.
+            if (input.Items.Count == 0)
             {
                 ZUtils.NoClipMessage(input.name);
                 return false;
             }
-            if (input.Items[next] == null)
+            if (input.Items.Contains(null))
             {
                 ZUtils.NoClipMessage(input.name);
                 return false;
@@ -96,7 +94,7 @@ namespace Zink
             }
             if (float.IsNaN(input.Pitch))
             {
-                ZUtils.NanMessage("Volume", input.name);
+                ZUtils.NanMessage("Pitch", input.name);
                 return false;
             }
 

@@ -70,7 +70,9 @@ namespace Zink
             get { return Controller.Pitch; }
             set
             {
-                // Unlike Volume, pitch is not scaled by CurrentPitch.
+                // Unlike Volume, pitch is not scaled by CurrentPitch; it becomes the base that the
+                // time scale bends.
+                CurrentPitch = value;
                 Controller.Pitch = value;
             }
         }
@@ -127,7 +129,7 @@ namespace Zink
                 var leadInObject = BodyObject.LeadTailSettings.LeadInObject as ZAudio;
                 // A lead-in with no clips is skipped and the body plays first, though State is
                 // still Lead.
-                if (ZUtils.GetNextIndex(leadInObject) >= 0)
+                if (leadInObject.Items.Count > 0)
                 {
                     AudioObject = leadInObject;
                 }
@@ -151,7 +153,7 @@ namespace Zink
             AudioObject = input;
             // AudioObject is set to input either way; on an empty clip list only a message is
             // logged.
-            if (ZUtils.GetNextIndex(input) >= 0)
+            if (input.Items.Count > 0)
             {
                 AudioObject = input;
             }
@@ -294,8 +296,7 @@ namespace Zink
         {
             playbackPosition = SeekPos;
             Paused = true;
-            // handle is not null-checked here, unlike in Stop.
-            if (handle.OnPause != null) { handle.OnPause(); }
+            if (handle != null && handle.OnPause != null) { handle.OnPause(); }
             Controller.Stop(true);
         }
 
@@ -396,8 +397,8 @@ namespace Zink
         }
 
         /// <summary>
-        /// Clears the handle link first so the handle no longer reaches this voice once it is back
-        /// in the pool.
+        /// Clears the handle link both ways first, so neither reaches the other once the voice is
+        /// back in the pool.
         /// </summary>
         public override void Reset()
         {
@@ -408,6 +409,7 @@ namespace Zink
             {
                 handle._source = null;
                 handle.Reset();
+                handle = null;
             }
 
             is2D = false;

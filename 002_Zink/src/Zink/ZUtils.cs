@@ -146,12 +146,12 @@ namespace Zink
                 }
             }
 
-            // log Item
-            if (input.DontRepeatLast > 0)
+            // log Item; a sequence keeps at least the latest pick to continue from
+            if (input.DontRepeatLast > 0 || input.ClipMode == ZClipMode.Sequence)
             {
                 input.LastPlayed.Insert(0, index);
                 // Trims the history to DontRepeatLast entries, newest first.
-                for (int i = input.LastPlayed.Count; i > input.DontRepeatLast; i--)
+                for (int i = input.LastPlayed.Count; i > Mathf.Max(1, input.DontRepeatLast); i--)
                 {
                     input.LastPlayed.RemoveAt(i - 1);
                 }
