@@ -54,6 +54,13 @@ public class RepairTests
 		Assert.Equal(GameUIManager.State.None, world.UI.CurrentState);
 		hull.health = 90;
 		Assert.Contains("Inventory/Info/Increment: +10", world.Run("hold Interact 1", "row 1", "wait 1", "show"));
+
+		// The last fitting item used up, the reopened list is empty and its hidden row under the mouse shows nothing.
+		screen = world.Run("click", "hold Escape 1", "hold Interact 1", "wait 1", "show");
+		Assert.Contains("Inventory/Info/PartHealth: 100", screen);
+		Assert.DoesNotContain("Row(Clone)", screen);
+		Assert.DoesNotContain("UsePair(Clone)", screen);
+		Assert.DoesNotContain("Increment: +", screen);
 	}
 
 	[Fact]

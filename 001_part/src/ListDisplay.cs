@@ -63,6 +63,7 @@ public class ListDisplay : MonoBehaviour
 	private void Update()
 	{
 		foreach(var inventoryItem in _listItems)
-			inventoryItem.CheckMousePos(Input.mousePosition);
+			if (inventoryItem.gameObject.activeSelf)
+				inventoryItem.CheckMousePos(Input.mousePosition);
 	}
 }
