@@ -83,7 +83,7 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void ImportSkipsCommentsBlankAndShortRowsAndKeepsUnknownUsesAsDefaults()
+	public void ImportSkipsCommentsBlankAndShortRowsAndKeepsUnknownUsesAsNull()
 	{
 		var path = Path.Combine(System.AppContext.BaseDirectory, "Resources", "ItemData.csv");
 		var shipped = File.ReadAllText(path);
@@ -93,7 +93,7 @@ public class ShopTests
 			var items = new ItemDataImport().Import();
 			Assert.Equal(new[] { "Tape", "Gizmo", "Kit" }, items.Select(i => i.Name));
 			Assert.Equal(10, items[0].BasePrice);
-			Assert.Equal(ItemData.Use.Engine, items[1].Uses[0].Use);
+			Assert.Equal(ItemData.Use.Null, items[1].Uses[0].Use);
 			Assert.Equal(0, items[1].Uses[0].Effect);
 			Assert.Equal(new[] { (ItemData.Use.Hull, 30), (ItemData.Use.Wing, 20) }, items[2].Uses.Select(u => (u.Use, u.Effect)));
 

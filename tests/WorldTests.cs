@@ -153,6 +153,21 @@ public class DesertTests
 		var children = Enumerable.Range(0, chunk.transform.childCount).Select(chunk.transform.GetChild).ToArray();
 		Assert.Equal(5, children.Count(c => c.GetComponentsInChildren<FlatSpot>().Length > 0));
 		Assert.Contains(children, c => c.name.StartsWith("Rock"));
+
+		// A splat map finer than the heightmap: every row of every band gets its weights.
+		var spawner = Object.FindObjectOfType<DesertPathSpawner>();
+		spawner.Prefab.GetComponent<Terrain>().terrainData.alphamapResolution = 130;
+		spawner.SpawnNextChunk();
+		world.Run("wait 1");
+		var fine = Chunks().Last().terrainData.GetAlphamaps(0, 0, 130, 130);
+		Assert.All(Enumerable.Range(0, 130 * 130), i => Assert.Equal(1f, fine[i / 130, i % 130, 0] + fine[i / 130, i % 130, 1] + fine[i / 130, i % 130, 2], 3));
+	}
+
+	[Fact]
+	public void DunesKeepTheirShapeWhereTheSkewedCoordinateIsNegative()
+	{
+		var sand = new DesertTerrain.SandGenerator { duneHeight = new[] { 0.02f, 0f, 0f } };
+		Assert.True(Enumerable.Range(0, 50).Select(y => sand.SandHeight(1000, y * 2)).Distinct().Count() > 10);
 	}
 
 	[Fact]
@@ -230,6 +245,9 @@ public class OnFootTests
 		Assert.True(player.body.velocity.y < rising);
 		world.Run("wait 100");
 		Assert.True(player.grounded);
+		world.Run("hold Vertical_FPS=1 Jump 3");
+		Assert.True(player.body.velocity.y > 5f);
+		Assert.Equal(player.MoveSpeed, new Vector3(player.body.velocity.x, 0, player.body.velocity.z).magnitude, 2);
 	}
 
 	[Fact]

@@ -77,7 +77,7 @@ public class CameraController : MonoBehaviour
     void LateUpdate()
     {
         // lock the cursor again on click
-        if (GameUIManager.Instance.CurrentState == GameUIManager.State.None &&
+        if (GameUIManager.Instance?.CurrentState == GameUIManager.State.None &&
             Cursor.visible && !_cursorChangedThisFrame && Input.GetMouseButtonDown(0))
         {
             ToggleCursor(false);
@@ -89,7 +89,7 @@ public class CameraController : MonoBehaviour
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
         }
 
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
+        if (GameUIManager.Instance?.CurrentState != GameUIManager.State.None)
         {
             return;
         }

@@ -63,9 +63,10 @@ public class DesertTerrain : MonoBehaviour
 				perlin1 = Mathf.PerlinNoise(x / xPerlinScale[i], y / yPerlinScale[i]) * perlinAmt[i];
 
 				// Phase along the dune period: the skewed, noise-bent coordinate is wrapped by
-				// size+gap and rescaled by size, so the gap part goes past 1 and clamps to flat.
+				// size+gap into 0-1 (negative ones too) and rescaled by size, so the gap part goes
+				// past 1 and clamps to flat.
 				// E.g. size 100, gap 50, raw 130 gives 130/150*150/100 = 1.3, clamped to 1.
-				t = Mathf.Clamp01((y + x * xAmt[i] + shift [i] + perlin1) / (size [i] + gap [i]) % 1f * (size[i] + gap[i]) / size [i]);
+				t = Mathf.Clamp01(Mathf.Repeat((y + x * xAmt[i] + shift [i] + perlin1) / (size [i] + gap [i]), 1f) * (size[i] + gap[i]) / size [i]);
 
 				sandMult = SandProfile (t, borders [i]) * duneHeight [i] * duneDiag[i];
 				
@@ -198,7 +199,7 @@ public class DesertTerrain : MonoBehaviour
 			//z position is going to be the constant step of the road this kind of locks us into a straight line
 			pos.z = (i + 0.5f) * terrainData.size.z / _gasStopCount + transform.position.z;
 			//road middle, center of the thing
-			pos.x = RoadCurve.Evaluate (pos.z) + terrainData.size.x / 2f;
+			pos.x = RoadCurve.Evaluate (pos.z) + terrainData.size.x / 2f + transform.position.x;
 			
 			var playHeight = _sandGenerator.SandHeight(pos.x, pos.z);
 
@@ -231,7 +232,7 @@ public class DesertTerrain : MonoBehaviour
 			var pos = new Vector3 ();
 			pos.z = (i + 0.5f) * terrainData.size.z / _jankLandmarkCount + transform.position.z;
 			//road middle, center of the thing
-			pos.x = RoadCurve.Evaluate (pos.z) + terrainData.size.x / 2f + Random.Range(-150, 150);
+			pos.x = RoadCurve.Evaluate (pos.z) + terrainData.size.x / 2f + transform.position.x + Random.Range(-150, 150);
 
 			var playHeight = _sandGenerator.SandHeight(pos.x, pos.z);
 
@@ -278,7 +279,7 @@ public class DesertTerrain : MonoBehaviour
 			dankheft = nextDankheft;
 			// Maps heightmap column x to a band of alphamap rows [dankheft, nextDankheft), so
 			// alphamap resolution may differ from heightmap resolution.
-			nextDankheft = Mathf.RoundToInt ((x + 1) * mapHeight / ((float)terrainWidth + 1));
+			nextDankheft = Mathf.RoundToInt ((x + 1) * mapHeight / (float)terrainWidth);
 
 			for (int y = 0; y < terrainHeight; y++)
 			{
@@ -401,10 +402,9 @@ public class DesertTerrain : MonoBehaviour
 
 				for (var d = dankheft; d < nextDankheft && d < mapHeight; d++)
 				{
-					// blankheft runs over the alphamap columns covered by heightmap sample y. It
-					// is reset only per x, so with more than one row d this inner loop fills only
-					// the first row.
-					for (; blankheft < Mathf.FloorToInt((y + 1) * mapWidth / (float)terrainHeight) && blankheft < mapWidth; blankheft++)
+					// blankheft runs over the alphamap columns covered by heightmap sample y,
+					// from the start of that band again for each row d.
+					for (blankheft = Mathf.FloorToInt(y * mapWidth / (float)terrainHeight); blankheft < Mathf.FloorToInt((y + 1) * mapWidth / (float)terrainHeight) && blankheft < mapWidth; blankheft++)
 					{
 						//give us some rock texture chance
 						//larger scale

@@ -10,7 +10,7 @@ public class DustStorm : MonoBehaviour
 
     private void Update()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
+        if (GameUIManager.Instance?.CurrentState != GameUIManager.State.None)
         {
             return;
         }

@@ -96,6 +96,8 @@ public class GameUIManager : MonoBehaviour
 		// shown only in State.None.
 		_mainMenu.Toggle(false);
 
+		_carStatsPanel.Toggle(false);
+
 		_truckStopMenu.Toggle(false);
 
 		_inventoryMenu.Toggle(false);

@@ -55,19 +55,19 @@ public class ItemDataImport
         // Throws FormatException on a non-integer price.
         item.BasePrice = int.Parse(itemInfo[1]);
 
-        // For example, 6 fields give (6-1)/2 = 2 uses at indices 2/3 and 4/5.
-        int numUses = (itemInfo.Length - 1) / 2;
+        // For example, 6 fields give (6-2)/2 = 2 uses at indices 2/3 and 4/5; a lone last field
+        // is left out.
+        int numUses = (itemInfo.Length - 2) / 2;
 
         item.Uses = new ItemData.UsePair[numUses];
         int i = 2;
         for (int u = 0; u < numUses; u++)
         {
             ItemData.Use use = GetUse(itemInfo[i++]);
-            // An unknown use name leaves that slot at its default value, which is Engine with
-            // effect 0, because Use.Null is not stored.
+            // An unknown use name is stored as Use.Null with effect 0, so no part matches it.
+            item.Uses[u].Use = use;
             if (use != ItemData.Use.Null)
             {
-                item.Uses[u].Use = use;
                 item.Uses[u].Effect = int.Parse(itemInfo[i]);
             }
 

@@ -21,7 +21,7 @@ public class ListItem : MonoBehaviour
 	private Action<ItemData> _buttonAction;
 	private Action<ItemData> _hoverAction;
 	public Func<ItemQuantityPair, bool> _validateClick;
-	private Color _originalColor;
+	private Color? _originalColor;
 
 
 	RectTransform _rectTransform;
@@ -56,9 +56,8 @@ public class ListItem : MonoBehaviour
 		// refreshes.
 		_quantity = itemPair.Quantity;
 
-		// Read again on every Init; if a row is hovered while re-initialised, the hover tint is
-		// taken as the original colour.
-		_originalColor = _panelImage.color;
+		// Read on the first Init only, so a row hovered while re-initialised keeps its own colour.
+		_originalColor = _originalColor ?? _panelImage.color;
 }
 
 	public void OnButtonClick()
@@ -94,7 +93,7 @@ public class ListItem : MonoBehaviour
 		}
 		else
 		{
-			_panelImage.color = _originalColor;
+			_panelImage.color = _originalColor.Value;
 		}
 	}
 }

@@ -14,6 +14,9 @@ public class MovementEffects : MonoBehaviour
     /// </summary>
     private ParticleSystem.VelocityOverLifetimeModule _dustVelMod;
     private ParticleSystem.EmissionModule _dustTrailEmissionMod;
+    // The car's grounded flag as the last Update saw it; the car's own flags change only in
+    // FixedUpdate, which may run less often than Update.
+    private bool _wasGrounded;
 
     private void Awake()
     {
@@ -33,9 +36,10 @@ public class MovementEffects : MonoBehaviour
         dustTrailPar.transform.localEulerAngles = new Vector3(0f, -car.Steering, 0f);
 
         // Emits a burst only on the frame the car lands.
-        if (!car.WasGrounded && car.IsGrounded)
+        if (!_wasGrounded && car.IsGrounded)
         {
             dustPuffPar.Emit(Mathf.RoundToInt(30f));
         }
+        _wasGrounded = car.IsGrounded;
     }
 }

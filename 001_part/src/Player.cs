@@ -99,7 +99,7 @@ public class Player : MonoBehaviour
 
     public void Update()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
+        if (GameUIManager.Instance?.CurrentState != GameUIManager.State.None)
         {
             head.rotation = Quaternion.Euler(_newLook);
             body.velocity = Vector3.zero;
@@ -169,7 +169,7 @@ public class Player : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
+        if (GameUIManager.Instance?.CurrentState != GameUIManager.State.None)
         {
             return;
         }
@@ -194,7 +194,7 @@ public class Player : MonoBehaviour
         // Clamps only horizontal speed; the vertical speed is restored so jumping and falling are
         // not capped.
         float velocityY = body.velocity.y;
-        body.velocity = Vector3.ClampMagnitude(body.velocity, MoveSpeed);
+        body.velocity = Vector3.ClampMagnitude(new Vector3(body.velocity.x, 0f, body.velocity.z), MoveSpeed);
         body.velocity = new Vector3(body.velocity.x, velocityY, body.velocity.z);
 
         // apply some drag while grounded

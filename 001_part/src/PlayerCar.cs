@@ -155,7 +155,7 @@ public class PlayerCar : MonoBehaviour
 
     private void Update()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
+        if (GameUIManager.Instance?.CurrentState != GameUIManager.State.None)
         {
             return;
         }
@@ -178,7 +178,7 @@ public class PlayerCar : MonoBehaviour
 
     public void FixedUpdate()
     {
-        if (GameUIManager.Instance.CurrentState != GameUIManager.State.None)
+        if (GameUIManager.Instance?.CurrentState != GameUIManager.State.None)
         {
             return;
         }
