@@ -47,9 +47,13 @@ public class GameSoundTests
 		Assert.Equal(1f, engine.pitch);
 		Assert.Equal(0f, Voice("Breathing").volume);
 		Assert.Equal(0f, sand.volume, 2);
+		var sandFilter = sand.GetComponent<AudioLowPassFilter>();
+		Assert.True(sandFilter.enabled);
+		Assert.InRange(sandFilter.cutoffFrequency, 13000f, 13100f);
 		world.Run("hold Vertical=1 100");
 		Assert.True(engine.pitch > 1.2f);
 		Assert.True(sand.volume > 0.1f);
+		Assert.True(sandFilter.cutoffFrequency > 14000f);
 
 		int free = World.Field<Zink.ZPool>(Zink.ZPoolManager.Instance, "_sAvailable").Count;
 		world.Run("hold Handbrake 300", "hold MouseX=-2 12", "wait 10", "hold Interact 1");

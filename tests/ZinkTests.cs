@@ -43,6 +43,10 @@ public class ZinkTests
 		Assert.Same(manager, ZManager.Instance);
 		Assert.Same(config, ZManager.Config);
 		Assert.False(ZSetup.Initialize(null));
+		new GameObject("Second").AddComponent<ZManager>();
+		Frames(1);
+		Assert.Same(manager, ZManager.Instance);
+		Assert.Same(manager.transform, ZManager.Transform);
 
 		var voice = Sound(5).Play2D();
 		SceneManager.Register("Empty", () => new GameObject("Nothing"));
@@ -68,6 +72,14 @@ public class ZinkTests
 		Assert.False(pool.RemoveObject(taken[0]));
 		Assert.NotNull(pool.GetObject());
 		Assert.NotNull(new ZPool(0, 0, () => new ZPoolable()).GetObject());
+
+		var list = new ZUniqueList<ZPoolable>();
+		var (a, b) = (new ZPoolable(), new ZPoolable());
+		list.Add(a);
+		list[0] = b;
+		Assert.True(list.Contains(b) && !list.Contains(a));
+		Assert.False(list.Add(b));
+		Assert.True(list.Add(a));
 	}
 
 	[Fact]
@@ -116,6 +128,12 @@ public class ZinkTests
 		Assert.Null(sound.Play(direct));
 		Assert.True(direct.isPlaying);
 		Assert.Equal(0.501f, direct.volume, 3);
+
+		var bare = Sound(2);
+		bare.AudioSettings = null;
+		Assert.Equal((1f, 1f), (Source(bare.Play(parent)).volume, Source(bare.Play2D()).pitch));
+		bare.Play(direct);
+		Assert.Equal(1f, direct.volume);
 	}
 
 	[Fact]
@@ -154,6 +172,13 @@ public class ZinkTests
 		played = Plays(random, 30);
 		Assert.Equal(3, played.Distinct().Count());
 		Assert.All(played.Zip(played.Skip(1)), pair => Assert.NotSame(pair.First, pair.Second));
+		foreach (var mode in new[] { ZClipMode.Random, ZClipMode.Weighted })
+		{
+			var few = Sound(1, 2);
+			(few.ClipMode, few.ItemWeights, few.DontRepeatLast) = (mode, new List<float> { 0.5f, 0.5f }, 2);
+			played = Plays(few, 4);
+			Assert.All(played.Zip(played.Skip(1)), pair => Assert.NotSame(pair.First, pair.Second));
+		}
 	}
 
 	[Fact]
@@ -223,6 +248,14 @@ public class ZinkTests
 		Frames(30);
 		Assert.False(source.isPlaying);
 		Assert.Null(fading.Source);
+		var filters = Source(handle = sound.Play2D()).GetComponent<ZSourceController>();
+		filters.HighPassFilterFreq = 500;
+		filters.LowPassFilterFreq = 5000;
+		Assert.Equal((500f, 5000f), (filters.HighPassFilterFreq, filters.LowPassFilterFreq));
+		handle.Stop();
+		sound.EffectsSettings.LowPassFrequency = 5000;
+		Assert.Equal(22000f, Source(sound.Play2D()).GetComponent<ZSourceController>().LowPassFilterFreq);
+
 		var rising = sound.Play2D();
 		rising.FadeIn(1f, true);
 		Assert.Equal(0f, Source(rising).volume);
@@ -267,6 +300,14 @@ public class ZinkTests
 		handle.Stop();
 		Assert.Same(tail.Items[0], source.clip);
 		Assert.True(source.isPlaying);
+
+		Frames(20);
+		var shortBody = Sound(0.2f);
+		shortBody.LeadTailSettings.TailObject = tail;
+		ZCore.RunLogic(shortBody).UnPauseDelayed2D(0, 0.1f);
+		Frames(20);
+		Assert.Same(tail.Items[0], source.clip);
+		Assert.Equal(0f, source.spatialBlend);
 	}
 
 	[Fact]
@@ -384,6 +425,18 @@ public class ZinkTests
 		Assert.Equal((0.3f, 0.3f, 0.3f), (source.volume, layer.volume, bassLayer.volume));
 		handle.Stop();
 		Assert.False(source.isPlaying || layer.isPlaying || bassLayer.isPlaying);
+
+		handle = music.Play(false);
+		var layers = Enumerable.Range(0, 3).Select(_ => Sound<ZMusic>(30)).ToArray();
+		handle.AddLayer(layers[0]);
+		handle.AddLayer(layers[1]);
+		handle.Stop("layer 1");
+		handle.AddLayer(layers[2]);
+		Assert.Equal(new[] { false, true, true }, layers.Select(l => Playing(l.Items[0]) != null));
+		foreach (var extra in Enumerable.Range(0, 6)) handle.AddLayer(Sound<ZMusic>(30), "extra " + extra);
+		Assert.Equal(0, Pool("_mAvailable").Count);
+		handle.Volume = 0.2f;
+		Assert.Equal(0.2f, Playing(layers[2].Items[0]).volume);
 	}
 
 	[Fact]

@@ -54,10 +54,16 @@ public class ZMusicHandle : ZHandle
         }
         
         ZMusicSource src = ZCore.RunLogic(layer) as ZMusicSource;
+        // No music source is free, so like Play the layer plays nothing.
+        if (src == null)
+        {
+            return;
+        }
         src.handle = this;
         // The default name is numbered by the current count, so with only "base" present the first
-        // added layer becomes "layer 1".
+        // added layer becomes "layer 1"; a number still in use moves on to the next free one.
         string name = (layerName.Equals("layer {0}")) ? "layer " + layers.Count : layerName;
+        for (int n = layers.Count + 1; layers.ContainsKey(name); n++) name = "layer " + n;
         layers.Add(name, src);
         layersPausePos.Add(name, 0);
         // Layers start with the beat-match flag set so they line up with music already playing.

@@ -242,6 +242,7 @@ namespace UnityEngine
 		public static float Log(float f, float b) => (float)Math.Log(f, b);
 		public static float Log10(float f) => (float)Math.Log10(f);
 		public static float Min(float a, float b) => a < b ? a : b;
+		public static int Min(int a, int b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;

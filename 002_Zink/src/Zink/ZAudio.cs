@@ -60,21 +60,23 @@ namespace Zink
         /// </summary>
         public override ZHandle Play(AudioSource source)
         {
+            // A missing settings block plays with the defaults, as Volume and Pitch read it.
+            ZAudioSettings settings = AudioSettings ?? new ZAudioSettings();
             source.clip = Items[ZUtils.GetNextIndex( this )];
             source.outputAudioMixerGroup = OutputMixer;
             source.volume = Volume;
             source.pitch = Pitch;
-            source.panStereo = AudioSettings.Pan;
-            source.loop = AudioSettings.Loop;
-            source.dopplerLevel = AudioSettings.DopplerLevel;
-            source.priority = AudioSettings.Priority;
+            source.panStereo = settings.Pan;
+            source.loop = settings.Loop;
+            source.dopplerLevel = settings.DopplerLevel;
+            source.priority = settings.Priority;
             // Spatialize is tied to spatial blend so purely 2D sounds skip spatialization.
-            source.spatialize = AudioSettings.SpatialBlend > 0;
-            source.spatialBlend = AudioSettings.SpatialBlend;
-            source.reverbZoneMix = AudioSettings.ReverbZoneMix;
-            source.minDistance = AudioSettings.MinDistance;
-            source.maxDistance = AudioSettings.MaxDistance;
-            source.rolloffMode = AudioSettings.RolloffMode;
+            source.spatialize = settings.SpatialBlend > 0;
+            source.spatialBlend = settings.SpatialBlend;
+            source.reverbZoneMix = settings.ReverbZoneMix;
+            source.minDistance = settings.MinDistance;
+            source.maxDistance = settings.MaxDistance;
+            source.rolloffMode = settings.RolloffMode;
 
             source.Play();
             return null;

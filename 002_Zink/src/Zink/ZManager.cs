@@ -104,7 +104,8 @@ namespace Zink
 
         internal void Quit(bool warning = true)
         {
-            if (Instance == null) return;
+            // A duplicate that destroys itself leaves the live manager alone.
+            if (Instance != this) return;
             // The pool is kept in a static field and survives, so a new manager reuses it.
             Instance = null;
             Transform = null;

@@ -32,6 +32,7 @@ namespace Zink
         /// </summary>
         public void UnPause(bool sync = false)
         {
+            Paused = false;
             if(sync)
             {
                 var at = AudioObject as ZMusic;

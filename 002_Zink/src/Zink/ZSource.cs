@@ -125,12 +125,12 @@ namespace Zink
             // CheckLeadBodyTail applies once Reset has left it as Body.
             if(input.LeadTailSettings.LeadInObject != null)
             {
-                State = LeadBodyTailState.Lead;
                 var leadInObject = BodyObject.LeadTailSettings.LeadInObject as ZAudio;
-                // A lead-in with no clips is skipped and the body plays first, though State is
-                // still Lead.
+                // A lead-in with no clips is skipped and the body plays first, so State stays
+                // as it was and the body is not played again.
                 if (leadInObject.Items.Count > 0)
                 {
+                    State = LeadBodyTailState.Lead;
                     AudioObject = leadInObject;
                 }
                 else
@@ -231,28 +231,33 @@ namespace Zink
         /// </summary>
         public bool UpdateSourceAudioSettings(float volume, float pitch)
         {
+            // A missing settings block plays with the defaults, as Volume and Pitch read it.
+            ZAudioSettings settings = AudioObject.AudioSettings ?? new ZAudioSettings();
             Controller.Clip = AudioObject.Clip;
             Controller.Volume = volume;
-            Controller.Loop = AudioObject.AudioSettings.Loop;
-            Controller.SpatialBlend = AudioObject.AudioSettings.SpatialBlend;
+            Controller.Loop = settings.Loop;
+            Controller.SpatialBlend = settings.SpatialBlend;
             Controller.MixerGroup = AudioObject.OutputMixer;
-            Controller.Pan = AudioObject.AudioSettings.Pan;
+            Controller.Pan = settings.Pan;
             Controller.Pitch = pitch;
 
             // 3D
-            Controller.Doppler = AudioObject.AudioSettings.DopplerLevel;
-            Controller.ReverbZoneMix = AudioObject.AudioSettings.ReverbZoneMix;
-            Controller.MinDistance = AudioObject.AudioSettings.MinDistance;
-            Controller.MaxDistance = AudioObject.AudioSettings.MaxDistance;
-            Controller.RolloffMode = AudioObject.AudioSettings.RolloffMode;
+            Controller.Doppler = settings.DopplerLevel;
+            Controller.ReverbZoneMix = settings.ReverbZoneMix;
+            Controller.MinDistance = settings.MinDistance;
+            Controller.MaxDistance = settings.MaxDistance;
+            Controller.RolloffMode = settings.RolloffMode;
 
             // effects
             Controller.HighPassFilter.enabled = AudioObject.EffectsSettings.HighPassFilter;
             Controller.HighPassFilterFreq = AudioObject.EffectsSettings.HighPassFrequency;
+            // Setting a frequency enables its filter, so the sound's own switch has the last word.
+            Controller.HighPassFilter.enabled &= AudioObject.EffectsSettings.HighPassFilter;
             Controller.HighPassFilterQ = AudioObject.EffectsSettings.HighPassQ;
 
             Controller.LowPassFilter.enabled = AudioObject.EffectsSettings.LowPassFilter;
             Controller.LowPassFilterFreq = AudioObject.EffectsSettings.LowPassFrequency;
+            Controller.LowPassFilter.enabled &= AudioObject.EffectsSettings.LowPassFilter;
             Controller.LowPassFilterQ = AudioObject.EffectsSettings.LowPassQ;
 
             Controller.EchoFilter.enabled = AudioObject.EffectsSettings.EchoFilter;
@@ -313,6 +318,7 @@ namespace Zink
         public virtual void UnPause2D(float playbackPosition)
         {
             UnPool();
+            Paused = false;
             // Recorded so later parts of a lead/body/tail chain also play in 2D.
             is2D = true;
             if (playbackPosition < 0) { playbackPosition = 0; }
@@ -322,6 +328,7 @@ namespace Zink
         public virtual void UnPauseDelayed(float playbackPosition, float time)
         {
             UnPool();
+            Paused = false;
             if (playbackPosition < 0) { playbackPosition = 0; }
             Controller.PlayDelayed(playbackPosition, time);
         }
@@ -329,6 +336,8 @@ namespace Zink
         public virtual void UnPauseDelayed2D(float playbackPosition, float time)
         {
             UnPool();
+            Paused = false;
+            is2D = true;
             if (playbackPosition < 0) { playbackPosition = 0; }
             Controller.PlayDelayed2D(playbackPosition, time);
         }

@@ -58,7 +58,8 @@ namespace Zink
 		public bool Mute { get { return Source.mute; } set { Source.mute = value; } }
 		/// <summary>
 		/// 22000 Hz or more means "no low-pass": the filter is disabled instead of set, and a
-		/// disabled or missing filter reads back as 22000. Values under 10 are raised to 10.
+		/// disabled or missing filter reads back as 22000. Less sets and enables it; values under 10
+		/// are raised to 10.
 		/// </summary>
 		public float LowPassFilterFreq
 		{
@@ -88,6 +89,7 @@ namespace Zink
 						val = 10;
 
 					LowPassFilter.cutoffFrequency = val;
+					LowPassFilter.enabled = true;
 				}
 			}
 		}
@@ -141,6 +143,7 @@ namespace Zink
 						val = 22000;
 
 					HighPassFilter.cutoffFrequency = val;
+					HighPassFilter.enabled = true;
 				}
 			}
 		}

@@ -35,7 +35,9 @@ namespace Zink
             {
                 if (i < Count && i >= 0)
                 {
+                    _set.Remove(_list[i]);
                     _list[i] = value;
+                    _set.Add(value);
                 }
                 else
                 {

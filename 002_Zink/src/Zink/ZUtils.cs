@@ -120,13 +120,13 @@ namespace Zink
                         break;
                     case ZClipMode.Random:
                         {
-                            // Redraws until the index is not among the last DontRepeatLast picks;
-                            // if that excludes every clip this never ends.
+                            // Redraws until the index is not among the last DontRepeatLast picks,
+                            // at most one fewer than the clips, so one clip is always left.
                             do
                             {
                                 index = UnityEngine.Random.Range(0, itemNum);
                             }
-                            while (!LastPlayedCheck(index, input.LastPlayed, input.DontRepeatLast));
+                            while (!LastPlayedCheck(index, input.LastPlayed, Mathf.Min(input.DontRepeatLast, itemNum - 1)));
                         }
                         break;
                     case ZClipMode.Weighted:
@@ -135,7 +135,7 @@ namespace Zink
                             {
                                 index = GetWeightedIndex(input);
                             }
-                            while (!LastPlayedCheck(index, input.LastPlayed, input.DontRepeatLast));
+                            while (!LastPlayedCheck(index, input.LastPlayed, Mathf.Min(input.DontRepeatLast, itemNum - 1)));
                         }
                         break;
                     default:
